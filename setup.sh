@@ -17,7 +17,7 @@ sql "-c 'CREATE DATABASE eet OWNER eet'"
 PGPASSWORD=eet psql -qX -v ON_ERROR_STOP=1 -h localhost -U eet -d eet -f src/Database/schema.sql
 
 # A test CA named like the tax authority's playground CA, issuing the taxpayer's certificate.
-if ! certmgr -list -c My | grep -q "EET CA 1 Playground"; then
+if ! certmgr -list -c My | grep "EET CA 1 Playground" >/dev/null; then
     dir=$(mktemp -d)
     openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=EET CA 1 Playground" -keyout "$dir/ca.key" -out "$dir/ca.crt" 2>/dev/null
     openssl req -newkey rsa:2048 -nodes -subj "/CN=CZ00000019" -keyout "$dir/cz.key" -out "$dir/cz.csr" 2>/dev/null
