@@ -8,7 +8,7 @@ namespace iAnywhere.Data.SQLAnywhere
     using System.Text.RegularExpressions;
     using Npgsql;
 
-    public class SAConnection : IDisposable
+    public class SAConnection
     {
         internal readonly NpgsqlConnection Inner;
 
@@ -26,23 +26,17 @@ namespace iAnywhere.Data.SQLAnywhere
         {
             Inner.Close();
         }
-
-        public void Dispose()
-        {
-            Inner.Dispose();
-        }
     }
 
     public class SAParameter
     {
+        // The name is not used: SQL Anywhere binds ? placeholders by position.
         public SAParameter(string name, object value)
         {
-            ParameterName = name;
             Value = value;
         }
 
-        public string ParameterName { get; set; }
-        public object Value { get; set; }
+        public object Value { get; private set; }
     }
 
     public class SACommand : IDisposable
