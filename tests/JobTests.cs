@@ -70,7 +70,7 @@ namespace EETCli.Tests
             var (exitCode, output) = Run("--guid " + uuid);
             Assert.Equal(255, exitCode);
             Assert.Contains("Error : Blokace", output);
-            object[] error = Query("SELECT kod, chyba, pkp, dat_odmit FROM dba.cis00eet_chyba WHERE uuid = @uuid", uuid).Single();
+            object[] error = ErrorRow(uuid);
             Assert.Equal(998, error[0]);
             Assert.Equal("Blokace", error[1]);
             // The stored BKP is the SHA-1 of the PKP, in five upper-case groups of eight.
@@ -99,7 +99,7 @@ namespace EETCli.Tests
             Guid uuid = InsertRequest("CZ00000019", true, false);
             var (exitCode, output) = RunWithStandIn("--guid " + uuid);
             Assert.Equal(255, exitCode);
-            object[] error = Query("SELECT kod, chyba, pkp, dat_odmit FROM dba.cis00eet_chyba WHERE uuid = @uuid", uuid).Single();
+            object[] error = ErrorRow(uuid);
             Assert.Equal(0, error[0]);
             Assert.Contains("Error : " + error[1], output);
             Assert.NotEmpty((string)error[2]);
@@ -112,7 +112,7 @@ namespace EETCli.Tests
             Guid uuid = InsertRequest("CZ00000019", false, false);
             var (exitCode, output) = Run("--guid " + uuid);
             Assert.Equal(255, exitCode);
-            object[] error = Query("SELECT kod, chyba, pkp, dat_odmit FROM dba.cis00eet_chyba WHERE uuid = @uuid", uuid).Single();
+            object[] error = ErrorRow(uuid);
             Assert.Equal(999, error[0]);
             Assert.Contains("Error : " + error[1], output);
             Assert.NotNull(StoredBkp(uuid));
@@ -169,6 +169,11 @@ namespace EETCli.Tests
         private static string StoredBkp(Guid uuid)
         {
             return Query("SELECT bkp FROM dba.cis00eet_zadost WHERE uuid = @uuid", uuid).Single()[0] as string;
+        }
+
+        private static object[] ErrorRow(Guid uuid)
+        {
+            return Query("SELECT kod, chyba, pkp FROM dba.cis00eet_chyba WHERE uuid = @uuid", uuid).Single();
         }
 
         private static void AssertNothingStored(Guid uuid)
