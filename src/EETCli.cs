@@ -11,6 +11,7 @@ using EETCli.EETProxy;
 using EETCli.Library;
 using iAnywhere.Data.SQLAnywhere;
 using System.Configuration;
+using System.Data;
 using EETCli.Messages;
 
 namespace EETCli
@@ -304,6 +305,10 @@ namespace EETCli
                 if (e.ExceptionObject is EetException)
                 {
                     EetException eetExObj = (EetException)e.ExceptionObject;
+                    // Mono runs the finally block of Main, which closes the connection, before this
+                    // handler; the error row still needs it.
+                    if (db.Connection.State != ConnectionState.Open)
+                        db.Connection.Open();
 
                     var errorMessage = new ErrorMessage
                     {

@@ -5,6 +5,7 @@ namespace iAnywhere.Data.SQLAnywhere
 {
     using System;
     using System.Collections.Generic;
+    using System.Data;
     using System.Text.RegularExpressions;
     using Npgsql;
 
@@ -25,6 +26,11 @@ namespace iAnywhere.Data.SQLAnywhere
         public void Close()
         {
             Inner.Close();
+        }
+
+        public ConnectionState State
+        {
+            get { return Inner.State; }
         }
     }
 
