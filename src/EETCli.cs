@@ -61,10 +61,10 @@ namespace EETCli
 
             // The switch is upper-cased, so both "--guid" and "--GUID" are accepted.
             string valueOfbutton = args.GetValue(0).ToString().Trim().ToUpper(CultureInfo.CurrentUICulture);
-            string valueGUID = args.GetValue(1).ToString().Trim().ToUpper(CultureInfo.CurrentUICulture);
-            Guid GUID = new Guid(valueGUID);
+            string valueGUID = args.Length > 1 ? args.GetValue(1).ToString().Trim().ToUpper(CultureInfo.CurrentUICulture) : null;
+            Guid GUID;
 
-            if ((valueOfbutton != "--GUID") || (valueGUID.IsNullOrEmptyOrWhiteSpace()))
+            if ((valueOfbutton != "--GUID") || (valueGUID.IsNullOrEmptyOrWhiteSpace()) || !Guid.TryParse(valueGUID, out GUID))
             {
                 throw new Exception("Chybne zadane parametry !");
             }
