@@ -257,7 +257,7 @@ namespace EETCli
                         foreach (OdpovedVarovaniType ListOfWarningsItem in ListOfWarnings)
                         {
                             string strTmp = EetUtil.ConcatText(ListOfWarningsItem.Text);
-                            Console.WriteLine(string.Format(CultureInfo.CurrentUICulture, string.Format("{0}", strTmp)));
+                            Console.WriteLine(string.Format(CultureInfo.CurrentUICulture, "{0}", strTmp));
                             var warningMessage = new WarningMessage
                             {
                                 Uuid = GUID,
