@@ -60,11 +60,11 @@ namespace EETCli
             }
 
             // The switch is upper-cased, so both "--guid" and "--GUID" are accepted.
-            string valueOfbutton = args.GetValue(0).ToString().Trim().ToUpper(CultureInfo.CurrentUICulture);
+            string valueOfSwitch = args.GetValue(0).ToString().Trim().ToUpper(CultureInfo.CurrentUICulture);
             string valueGUID = args.Length > 1 ? args.GetValue(1).ToString().Trim().ToUpper(CultureInfo.CurrentUICulture) : null;
             Guid GUID;
 
-            if ((valueOfbutton != "--GUID") || (valueGUID.IsNullOrEmptyOrWhiteSpace()) || !Guid.TryParse(valueGUID, out GUID))
+            if ((valueOfSwitch != "--GUID") || (valueGUID.IsNullOrEmptyOrWhiteSpace()) || !Guid.TryParse(valueGUID, out GUID))
             {
                 throw new Exception("Chybne zadane parametry !");
             }
@@ -218,11 +218,11 @@ namespace EETCli
             {
                 // The BKP is saved before anything is sent. It stays stored even when the sale is
                 // blocked, rejected or the network fails.
-                using (SACommand backup = new SACommand("UPDATE dba.cis00eet_zadost SET bkp = ? WHERE uuid = ?", db.Connection))
+                using (SACommand updateBkp = new SACommand("UPDATE dba.cis00eet_zadost SET bkp = ? WHERE uuid = ?", db.Connection))
                 {
-                    backup.Parameters.Add(new SAParameter("bkp", eet.Bkp));
-                    backup.Parameters.Add(new SAParameter("uuid", GUID));
-                    backup.ExecuteNonQuery();
+                    updateBkp.Parameters.Add(new SAParameter("bkp", eet.Bkp));
+                    updateBkp.Parameters.Add(new SAParameter("uuid", GUID));
+                    updateBkp.ExecuteNonQuery();
                 }
 
                 // A blocked request is never sent. It is recorded through the handler as code 998,
@@ -256,13 +256,13 @@ namespace EETCli
                         Console.ForegroundColor = ConsoleColor.Yellow;
                         foreach (OdpovedVarovaniType ListOfWarningsItem in ListOfWarnings)
                         {
-                            string strTmp = EetUtil.ConcatText(ListOfWarningsItem.Text);
-                            Console.WriteLine(string.Format(CultureInfo.CurrentUICulture, "{0}", strTmp));
+                            string warningText = EetUtil.ConcatText(ListOfWarningsItem.Text);
+                            Console.WriteLine(string.Format(CultureInfo.CurrentUICulture, "{0}", warningText));
                             var warningMessage = new WarningMessage
                             {
                                 Uuid = GUID,
                                 WarningCode = ListOfWarningsItem.kod_varov,
-                                WarningText = strTmp
+                                WarningText = warningText
                             };
                             warningMessage.WriteToDatabase(db.Connection);
                         }

@@ -33,7 +33,7 @@ namespace EETCli.Library
             return ConcatText(text, String.Empty);
         }
 
-        public static string ConcatText(string[] text, string separtor)
+        public static string ConcatText(string[] text, string separator)
         {
             // Null gives null, while an empty array gives an empty string.
             if (text == null)
@@ -46,7 +46,7 @@ namespace EETCli.Library
             {
                 if (i != 0)
                 {
-                    result.Append(separtor);
+                    result.Append(separator);
                 }
 
                 result.Append(text[i]);
