@@ -52,7 +52,7 @@ namespace EETCli
             AppDomain.CurrentDomain.UnhandledException += UnhandledExceptionHandler;
             bool Blokace;
             ConsoleColor defColor = Console.ForegroundColor;
-            Console.WriteLine(string.Format("{0} verze {1} [spec: {3}]\n(C) {2} Contoso Labs. Vsechna prava vyhrazena.\n", Process.GetCurrentProcess().ProcessName, Assembly.GetExecutingAssembly().GetName().Version, DateTime.Now.Year.ToString(), Program.WSVersion));
+            Console.WriteLine(string.Format("{0} verze {1} [spec: {3}]\n(C) {2} Contoso Labs. Vsechna prava vyhrazena.\n", Process.GetCurrentProcess().ProcessName, Assembly.GetExecutingAssembly().GetName().Version, DateTime.Now.Year, Program.WSVersion));
             if (args.Length == 0)
             {
                 Console.WriteLine("Pouziti: " + Process.GetCurrentProcess().ProcessName + " --guid <uuid_zadosti>");
@@ -60,8 +60,8 @@ namespace EETCli
             }
 
             // The switch is upper-cased, so both "--guid" and "--GUID" are accepted.
-            string valueOfSwitch = args.GetValue(0).ToString().Trim().ToUpper(CultureInfo.CurrentUICulture);
-            string valueGUID = args.Length > 1 ? args.GetValue(1).ToString().Trim().ToUpper(CultureInfo.CurrentUICulture) : null;
+            string valueOfSwitch = args[0].Trim().ToUpper(CultureInfo.CurrentUICulture);
+            string valueGUID = args.Length > 1 ? args[1].Trim().ToUpper(CultureInfo.CurrentUICulture) : null;
             Guid GUID;
 
             if ((valueOfSwitch != "--GUID") || (valueGUID.IsNullOrEmptyOrWhiteSpace()) || !Guid.TryParse(valueGUID, out GUID))
@@ -233,10 +233,8 @@ namespace EETCli
                 if (eet.OdeslaniTrzby())
                 {
                     Console.ForegroundColor = ConsoleColor.Green;
-                    // The inner Format builds the text. The outer call gets no arguments, so it
-                    // returns that text unchanged as long as it contains no braces.
-                    Console.WriteLine(string.Format(CultureInfo.CurrentUICulture, string.Format("Trzba byla prijata: {0}", eet.OdpovedHlavicka.dat_prij)));
-                    Console.WriteLine(string.Format(CultureInfo.CurrentUICulture, string.Format("Trzbe byl pridelen FIK: {0}\n", eet.OdpovedPotvrzeni.fik)));
+                    Console.WriteLine(string.Format("Trzba byla prijata: {0}", eet.OdpovedHlavicka.dat_prij));
+                    Console.WriteLine(string.Format("Trzbe byl pridelen FIK: {0}\n", eet.OdpovedPotvrzeni.fik));
                     Console.ForegroundColor = defColor;
                 
                     var confirmationMessage = new ConfirmationMessage
@@ -257,7 +255,7 @@ namespace EETCli
                         foreach (OdpovedVarovaniType ListOfWarningsItem in ListOfWarnings)
                         {
                             string warningText = EetUtil.ConcatText(ListOfWarningsItem.Text);
-                            Console.WriteLine(string.Format(CultureInfo.CurrentUICulture, "{0}", warningText));
+                            Console.WriteLine(warningText);
                             var warningMessage = new WarningMessage
                             {
                                 Uuid = GUID,
@@ -273,8 +271,7 @@ namespace EETCli
                 {
                     // A rejection from the tax authority becomes an EetException carrying its own
                     // error code and text, so it is stored the same way as local failures.
-                    Exception ex = new EetException(GUID, eet.OdpovedHlavicka.dat_odmit, eet.OdpovedChyba.kod, EetUtil.ConcatText(eet.OdpovedChyba.Text), eet.Pkp);
-                    throw ex;
+                    throw new EetException(GUID, eet.OdpovedHlavicka.dat_odmit, eet.OdpovedChyba.kod, EetUtil.ConcatText(eet.OdpovedChyba.Text), eet.Pkp);
                 }
 
             }
@@ -282,8 +279,7 @@ namespace EETCli
             {
                 // Transport failures have no answer from the tax authority, so they are stored as
                 // code 999 with the local time as the denial date.
-                Exception newEx = new EetException(GUID, EetUtil.FormatDate(DateTime.Now), 999, ex.Message, eet.Pkp);
-                throw newEx;
+                throw new EetException(GUID, EetUtil.FormatDate(DateTime.Now), 999, ex.Message, eet.Pkp);
             }
             finally
             {
@@ -325,7 +321,7 @@ namespace EETCli
             
             Console.ForegroundColor = ConsoleColor.Red;
             // Diacritics are stripped so Czech error texts print as plain letters on the console.
-            Console.WriteLine("\nError : {0}", ex.Message.ToString(CultureInfo.CurrentUICulture).RemoveDiacritics());
+            Console.WriteLine("\nError : {0}", ex.Message.RemoveDiacritics());
 
             Console.ForegroundColor = defColor;
             // -1 marks a failed run, unlike exit code 1, which is used for the missing-arguments
